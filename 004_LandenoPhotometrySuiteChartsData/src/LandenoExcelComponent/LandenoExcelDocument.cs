@@ -367,8 +367,8 @@ namespace Landeno.PhotometrySuite.ChartsDataTable.Factory.LandenoExcelComponent
 
         public void Dispose()
         {
-            _memoryStream?.Dispose();
             _openXmlDocument?.Dispose();
+            _memoryStream?.Dispose();
         }
     }
 }
