@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
 using Landeno.PhotometrySuite.ChartsDataTable.Factory;
+using Landeno.PlugIns.Backend.ArticleDetails;
+using Landeno.PlugInComponents.Model;
 
 namespace Examples
 {
@@ -17,8 +19,11 @@ namespace Examples
             {
                 case "datatable" when args.Length == 3:
                     return DataTable(args[1], args[2]);
+                case "details" when args.Length == 2:
+                    return Details(args[1]);
                 default:
-                    Console.Error.WriteLine("usage: datatable <series.json> <out.xlsx>");
+                    Console.Error.WriteLine("usage: datatable <series.json> <out.xlsx>\n" +
+                                            "       details <article.json>");
                     return 1;
             }
         }
@@ -29,6 +34,17 @@ namespace Examples
             var factory = new DataTableFactory(DataTableFormat.Xlsx);
             factory.SaveToFile(factory.CreateDataTable(series), outPath, true);
             Console.WriteLine(Path.GetFullPath(outPath));
+            return 0;
+        }
+
+        private static int Details(string articlePath)
+        {
+            var article = JsonSerializer.Deserialize<Article>(File.ReadAllText(articlePath));
+            foreach (var line in new ArticleDetailsGenerator().GetArticleDetails(article, "Group 1", "Group 2"))
+            {
+                Console.WriteLine($"{line.Key}: {line.Value}");
+            }
+
             return 0;
         }
     }
