@@ -5,6 +5,8 @@ using System.Text.Json;
 using Landeno.PhotometrySuite.ChartsDataTable.Factory;
 using Landeno.PlugIns.Backend.ArticleDetails;
 using Landeno.PlugInComponents.Model;
+using LuminaireDataTools.Impl;
+using UnifiedLuminaireDataTools.Abstract;
 
 namespace Examples
 {
@@ -21,9 +23,15 @@ namespace Examples
                     return DataTable(args[1], args[2]);
                 case "details" when args.Length == 2:
                     return Details(args[1]);
+                case "luminaire" when args.Length == 2 || args.Length == 3:
+                    return Luminaire(args[1], args.Length == 3 ? args[2] : null);
+                case "send" when args.Length == 3 && (args[2] == "project" || args[2] == "database"):
+                    return Send(args[1], args[2]);
                 default:
                     Console.Error.WriteLine("usage: datatable <series.json> <out.xlsx>\n" +
-                                            "       details <article.json>");
+                                            "       details <article.json>\n" +
+                                            "       luminaire <path-or-url> [out.uld]\n" +
+                                            "       send <path> project|database");
                     return 1;
             }
         }
@@ -45,6 +53,41 @@ namespace Examples
                 Console.WriteLine($"{line.Key}: {line.Value}");
             }
 
+            return 0;
+        }
+
+        private static int Luminaire(string pathOrUrl, string outPath)
+        {
+            if (!(UldCreator.DefaultInstance.CreateFromFile(pathOrUrl) is IUldProduct product))
+            {
+                Console.Error.WriteLine("Not a luminaire file: " + pathOrUrl);
+                return 1;
+            }
+
+            Console.WriteLine("Manufacturer: " + product.Manufacturer);
+            foreach (var dataItem in product.DataItems)
+            {
+                Console.WriteLine("Data item, size " + string.Join(" x ", dataItem.Size) + " m");
+                foreach (var leo in dataItem.LightEmittingObjs)
+                {
+                    Console.WriteLine($"  Light emitting object: {leo.Flux} lm, {leo.Wattage} W, Url {leo.PhotometricObject?.Url}");
+                }
+            }
+
+            if (outPath != null)
+            {
+                File.WriteAllBytes(outPath, product.SaveToArray());
+                Console.WriteLine(Path.GetFullPath(outPath));
+            }
+
+            return 0;
+        }
+
+        private static int Send(string path, string target)
+        {
+            var creator = UldCreator.DefaultInstance;
+            var product = creator.CreateFromFile(path) as IUldProduct;
+            Console.WriteLine(target == "project" ? creator.SendToProject(product) : creator.SendToDatabase(product));
             return 0;
         }
     }
