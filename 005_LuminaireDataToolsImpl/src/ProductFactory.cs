@@ -23,7 +23,11 @@ namespace LuminaireDataTools.Impl
 
         public ISldProduct CreateSldProduct() => new SldProduct();
 
-        public IUldDataItem CreateDataItem(IUldProduct product) => new UldDataItem();
+        /// <summary>
+        /// The item takes its place in the product as its index, 1 for the first.
+        /// </summary>
+        public IUldDataItem CreateDataItem(IUldProduct product)
+            => new UldDataItem { Product = product, index = product.DataItems.Count + 1 };
 
         public IUldLightEmittingObject CreateLightEmittingObject(IUldDataItem dataItem, bool isEmergency)
             => new UldLightEmittingObject { IsEmergency = isEmergency };

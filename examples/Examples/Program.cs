@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.Json;
 using Landeno.PhotometrySuite.ChartsDataTable.Factory;
 using Landeno.PlugIns.Backend.ArticleDetails;
 using Landeno.PlugInComponents.Model;
 using LuminaireDataTools.Impl;
+using Landeno.Ralneren.UldExtensions;
+using Landeno.Ralneren.UldExtensions.DataTypes;
+using Landeno.Ralneren.UldExtensions.Product;
 using UnifiedLuminaireDataTools.Abstract;
 
 namespace Examples
@@ -27,11 +31,14 @@ namespace Examples
                     return Luminaire(args[1], args.Length == 3 ? args[2] : null);
                 case "send" when args.Length == 3 && (args[2] == "project" || args[2] == "database"):
                     return Send(args[1], args[2]);
+                case "uld" when args.Length == 2 || args.Length == 4:
+                    return Uld(args[1], args.Length == 4 ? args[2] : null, args.Length == 4 ? args[3] : null);
                 default:
                     Console.Error.WriteLine("usage: datatable <series.json> <out.xlsx>\n" +
                                             "       details <article.json>\n" +
                                             "       luminaire <path-or-url> [out.uld]\n" +
-                                            "       send <path> project|database");
+                                            "       send <path> project|database\n" +
+                                            "       uld <file> [<accessories.json> <out.uld>]");
                     return 1;
             }
         }
@@ -88,6 +95,47 @@ namespace Examples
             var creator = UldCreator.DefaultInstance;
             var product = creator.CreateFromFile(path) as IUldProduct;
             Console.WriteLine(target == "project" ? creator.SendToProject(product) : creator.SendToDatabase(product));
+            return 0;
+        }
+
+        private static int Uld(string path, string accessoriesPath, string outPath)
+        {
+            var product = new FileInfo(path).ReadUld();
+            if (accessoriesPath != null)
+            {
+                product.SaveAccessories(JsonSerializer.Deserialize<List<AccessoryCombination>>(File.ReadAllText(accessoriesPath)));
+                File.WriteAllBytes(outPath, ((IUldProduct)product).SaveToArray());
+            }
+
+            foreach (var item in product.GetDataItemsWithIndexes())
+            {
+                Console.WriteLine($"Data item {item.DataItemIndex}: level {item.HierarchyLevel}, parent {item.ParentDataItemIndex}");
+            }
+
+            Console.WriteLine($"Light emitting objects: {product.GetLeos().Count()}, without emergency: {product.GetLeos(false).Count()}");
+            Console.WriteLine($"M4D: {product.IsM4DProduct()}, M3D: {product.IsM3DProduct()}");
+            foreach (var model in product.GetModel3Ds())
+            {
+                Console.WriteLine(model);
+            }
+
+            var mountings = new[]
+            {
+                ("floor", product.IsFloorMounted()), ("wall", product.IsWallMounted()), ("ceiling", product.IsCeillingMounted()),
+                ("pole", product.IsPoleMounted()), ("standing", product.IsStandingMounted()),
+                ("working plane", product.IsWorkingPlaneMounted()), ("surface", product.IsSurfaceMounted())
+            };
+            Console.WriteLine("Mounted: " + string.Join(", ", mountings.Where(m => m.Item2).Select(m => m.Item1)));
+
+            product.GetUserProperty("Accessories", 0, out _, out var accessories);
+            if (accessories != null)
+            {
+                foreach (var accessory in product.ReadAccessories())
+                {
+                    Console.WriteLine($"Accessory {accessory.CombinationId}: {accessory.Name} {accessory.Number}");
+                }
+            }
+
             return 0;
         }
     }
