@@ -61,7 +61,7 @@ namespace PdfDocument.StructureArticle
             _pdfDocument.CreatePdfAndSaveToFile(pdfArticle, _pdfManufacturerInfo, pdfFilePath, font);
         }
 
-        private global::PdfDocument.Model.PdfArticle CreatePdfArticle(Article article, int langId, bool showGroup1, bool showGroup2)
+        internal global::PdfDocument.Model.PdfArticle CreatePdfArticle(Article article, int langId, bool showGroup1, bool showGroup2)
         {
             var pdfArticle = new global::PdfDocument.Model.PdfArticle();
             // Fields are filled in order, so a failure stops all later ones; e.g. a missing GRP1
@@ -326,7 +326,7 @@ namespace PdfDocument.StructureArticle
             return item;
         }
 
-        private string GetFont(int langId, Article article)
+        internal string GetFont(int langId, Article article)
         {
             // A non-empty Font set by the caller overrides any choice made from language or
             // installed fonts.

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Landeno.Data.OleDatabases;
+using Landeno.Infrastructure.Logging;
 using System.Text.Json;
 using Landeno.PhotometrySuite.ChartsDataTable.Factory;
 using Landeno.PlugIns.Backend.ArticleDetails;
@@ -10,6 +12,8 @@ using LuminaireDataTools.Impl;
 using Landeno.Ralneren.UldExtensions;
 using Landeno.Ralneren.UldExtensions.DataTypes;
 using Landeno.Ralneren.UldExtensions.Product;
+using PdfDocument.Model;
+using PdfDocument.StructureArticle;
 using UnifiedLuminaireDataTools.Abstract;
 
 namespace Examples
@@ -33,12 +37,15 @@ namespace Examples
                     return Send(args[1], args[2]);
                 case "uld" when args.Length == 2 || args.Length == 4:
                     return Uld(args[1], args.Length == 4 ? args[2] : null, args.Length == 4 ? args[3] : null);
+                case "pdf" when args.Length == 4 || args.Length == 5:
+                    return Pdf(args[1], args[2], args[3], args.Length == 5 ? int.Parse(args[4]) : 1033);
                 default:
                     Console.Error.WriteLine("usage: datatable <series.json> <out.xlsx>\n" +
                                             "       details <article.json>\n" +
                                             "       luminaire <path-or-url> [out.uld]\n" +
                                             "       send <path> project|database\n" +
-                                            "       uld <file> [<accessories.json> <out.uld>]");
+                                            "       uld <file> [<accessories.json> <out.uld>]\n" +
+                                            "       pdf <article.json> <database.sqlite> <out.pdf> [langId]");
                     return 1;
             }
         }
@@ -136,6 +143,15 @@ namespace Examples
                 }
             }
 
+            return 0;
+        }
+
+        private static int Pdf(string articlePath, string databasePath, string outPath, int langId)
+        {
+            var article = JsonSerializer.Deserialize<Structure.Article>(File.ReadAllText(articlePath));
+            var creator = new PdfCreator(new DBA(databasePath), new PdfManufacturerInfo(), new StandardErrorLogger());
+            creator.CreatePdf(article, langId, outPath);
+            Console.WriteLine(Path.GetFullPath(outPath));
             return 0;
         }
     }
