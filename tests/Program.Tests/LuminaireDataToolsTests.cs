@@ -64,7 +64,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void CreateFromUrl_DownloadsTheFile_AndRecordsTheUrl()
+        public async Task CreateFromUrl_DownloadsTheFile_AndRecordsTheUrl()
         {
             var port = FreePort();
             var url = $"http://127.0.0.1:{port}/files/spot.ldt";
@@ -80,7 +80,7 @@ namespace Program.Tests
             });
 
             AssertFromSpotLdt(_creator.CreateFromFile(url), url);
-            Assert.True(served.Wait(TimeSpan.FromSeconds(10)));
+            await served.WaitAsync(TimeSpan.FromSeconds(10));
         }
 
         private static int FreePort()
