@@ -51,13 +51,12 @@ namespace Landeno.PhotometrySuite.Core.Public
         double GetIntensity(double cAngle, double gammaAngle);
     }
 
+    /// <summary>
+    /// One set of lamps: their total flux in lumens and their wattage.
+    /// </summary>
     public class LampSet
     {
-        public int NumberOfLamps { get; set; }
-        public string LampType { get; set; }
         public double Flux { get; set; }
-        public string ColorTemperature { get; set; }
-        public string ColorRendering { get; set; }
         public double Wattage { get; set; }
     }
 

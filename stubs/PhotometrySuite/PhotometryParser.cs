@@ -57,11 +57,9 @@ namespace Landeno.PhotometrySuite.Import
             position += 2;
             var lampSetCount = (int)Number();
             var lampSets = Enumerable.Range(0, lampSetCount).Select(_ => new LampSet()).ToList();
-            lampSets.ForEach(l => l.NumberOfLamps = (int)Number());
-            lampSets.ForEach(l => l.LampType = Text());
+            position += 2 * lampSetCount;
             lampSets.ForEach(l => l.Flux = Number());
-            lampSets.ForEach(l => l.ColorTemperature = Text());
-            lampSets.ForEach(l => l.ColorRendering = Text());
+            position += 2 * lampSetCount;
             lampSets.ForEach(l => l.Wattage = Number());
             data.LampSets = lampSets;
             position += 10;
