@@ -74,15 +74,16 @@ namespace Landeno.Data.OleDatabases
 
     public class OleDatabaseCommandParameter
     {
+        /// <summary>
+        /// SQLite takes the value's own type, so the OLE DB type is not kept.
+        /// </summary>
         public OleDatabaseCommandParameter(string name, OleDbType type, object value)
         {
             Name = name;
-            Type = type;
             Value = value;
         }
 
         public string Name { get; }
-        public OleDbType Type { get; }
         public object Value { get; }
     }
 }
