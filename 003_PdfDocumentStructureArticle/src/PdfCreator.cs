@@ -411,7 +411,7 @@ namespace PdfDocument.StructureArticle
             foreach (var langDepInfo in langDepInfos)
             {
                 var langDepString = langDepInfo.GetContent(lcid);
-                if (langDepString.Any(c => (int)c > 255))
+                if (langDepString != null && langDepString.Any(c => (int)c > 255))
                 {
                     return true;
                 }

@@ -435,7 +435,15 @@ namespace LuminaireDataTools.Impl
         private IProduct CreateSld(string file)
         {
             var sld = _productFactory.CreateSldProduct();
-            sld.LoadFile(file);
+            try
+            {
+                sld.LoadFile(file);
+            }
+            catch
+            {
+                sld.Dispose();
+                throw;
+            }
 
             return sld;
         }
@@ -443,7 +451,15 @@ namespace LuminaireDataTools.Impl
         private IProduct CreateUld(string file)
         {
             var uld = _productFactory.CreateUldProduct();
-            uld.LoadFile(file);
+            try
+            {
+                uld.LoadFile(file);
+            }
+            catch
+            {
+                uld.Dispose();
+                throw;
+            }
             return uld;
         }
 

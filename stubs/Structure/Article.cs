@@ -21,9 +21,9 @@ namespace Structure
         public Dictionary<int, string> Contents { get; set; } = new Dictionary<int, string>();
 
         /// <summary>
-        /// The text in that language, empty where there is none.
+        /// The text in that language, null where there is none.
         /// </summary>
-        public string GetContent(int lcid) => Contents.TryGetValue(lcid, out var content) ? content ?? string.Empty : string.Empty;
+        public string GetContent(int lcid) => Contents.TryGetValue(lcid, out var content) ? content : null;
     }
 
     /// <summary>

@@ -139,9 +139,9 @@ namespace Program.Tests
         {
             var article = FullArticle();
             article.Leos.Clear();
-            Assert.Equal("Emergency lighting only", _generator.GetArticleDetails(article, "G1", "G2")["Emergency lighting"]);
-            article.Leos.Add(new Leo());
             Assert.Equal("No emergency lighting", _generator.GetArticleDetails(article, "G1", "G2")["Emergency lighting"]);
+            article.Leos.Add(new Leo { IsEmergency = true });
+            Assert.Equal("Emergency lighting only", _generator.GetArticleDetails(article, "G1", "G2")["Emergency lighting"]);
         }
 
         [Fact]

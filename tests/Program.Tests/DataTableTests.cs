@@ -65,16 +65,20 @@ namespace Program.Tests
         {
             using var document = new LandenoExcelDocument();
             document.AddWorksheet("Sheet");
+            var sheet = document.GetWorksheetBySheetName("Sheet");
+            sheet.InsertAt(new SheetDimension { Reference = "A1:C4" }, 0);
             document.SetCellValue("Sheet", 3, 4, "x");
             document.SetCellValue("Sheet", 1, 4, "x");
             document.SetCellValue("Sheet", 2, 2, true);
 
-            var sheet = document.GetWorksheetBySheetName("Sheet");
+            Assert.Equal(new[] { "dimension", "cols", "sheetData" }, sheet.ChildElements.Select(e => e.LocalName));
             Assert.Equal(new[] { "B2", "A4", "C4" }, sheet.Descendants<Cell>().Select(c => c.CellReference.Value));
             Assert.Equal(new uint[] { 1, 2, 3 }, sheet.Descendants<Column>().Select(c => c.Min.Value));
             Assert.Single(document._openXmlDocument.WorkbookPart.SharedStringTablePart.SharedStringTable.Elements<SharedStringItem>());
             Assert.Equal("x", document.GetCellValue("Sheet", 1, 4));
             Assert.Equal("TRUE", document.GetCellValue("Sheet", 2, 2));
+            document.SetCellValue("Sheet", 3, 4, new DateTime(1900, 1, 1));
+            Assert.Equal("2", document.GetCellValue("Sheet", 3, 4));
         }
 
         [Fact]

@@ -37,15 +37,21 @@ namespace Landeno.Ralneren.UldExtensions.DataItem
 
         /// <summary>
         /// SaveModel3D writes to a path, so the content goes through a temporary file that is
-        /// deleted after it is read.
+        /// deleted after it is read, or when saving or reading it fails.
         /// </summary>
         public static byte[] GetModel3DContent(this IDataItemDisp8 dataItem)
         {
             var tmpFilePath = Path.GetTempFileName();
-            dataItem.SaveModel3D(tmpFilePath);
-            var bytes = File.ReadAllBytes(tmpFilePath);
-            File.Delete(tmpFilePath);
-            return bytes;
+            try
+            {
+                dataItem.SaveModel3D(tmpFilePath);
+                var bytes = File.ReadAllBytes(tmpFilePath);
+                return bytes;
+            }
+            finally
+            {
+                File.Delete(tmpFilePath);
+            }
         }
         
         public static DataTypes.ModelFormat GetModelFileFormat(this IDataItemDisp8 dataItem)

@@ -132,7 +132,7 @@ namespace Landeno.PlugIns.Backend.ArticleDetails
                 details.Add(Translations.ColourTemperature, cct + " " + Translations.KelvinUnit);
             }
 
-            if (lamps.Select(l => l.DCLampType).Any())
+            if (lamps.Select(l => l.DCLampType).Any(t => !string.IsNullOrWhiteSpace(t)))
             {
                 details.Add(Translations.LampType, string.Join(", ", lamps.Select(l => l.DCLampType).Distinct()));
             }
@@ -199,8 +199,8 @@ namespace Landeno.PlugIns.Backend.ArticleDetails
 
         private void LoadEmergencyInfo(Dictionary<string, string> details, Article article)
         {
-            // All is true for an empty sequence, so an article with no Leos takes this branch.
-            if (article.Leos.All(l => l.IsEmergency))
+            // An article with no Leos has no emergency lighting.
+            if (article.Leos.Any() && article.Leos.All(l => l.IsEmergency))
             {
                 details.Add(Translations.EmergencyLighting, Translations.EmergencyLightingOnly);
             }

@@ -290,9 +290,9 @@ namespace Landeno.PhotometrySuite.ChartsDataTable.Factory.LandenoExcelComponent
                 row.InsertAfter(cell, cellPrevious);
             }
 
-            // The cols element must come before sheetData. Worksheets made by AddWorksheet contain
-            // only SheetData, so index 0 puts it there.
-            var columns = sheet.Elements<Columns>().FirstOrDefault() ?? sheet.InsertAt(new Columns(), 0);
+            // The cols element must come right before sheetData, after any view or dimension
+            // elements.
+            var columns = sheet.Elements<Columns>().FirstOrDefault() ?? sheet.InsertBefore(new Columns(), sheetData);
             // Each column gets one width-9 entry (Min = Max = its index) the first time any cell
             // in it is written, kept sorted by Min.
             if (columns.Elements<Column>().Count(item => item.Min == columnIndex) == 0)
@@ -313,8 +313,9 @@ namespace Landeno.PhotometrySuite.ChartsDataTable.Factory.LandenoExcelComponent
             }
 
             cell.CellValue = new CellValue(value);
-            // Date values get no type attribute, so the cell holds a plain number.
-            if (valueType != CellValues.Date) cell.DataType = new EnumValue<CellValues>(valueType);
+            // Date values get no type attribute, and lose any earlier one, so the cell holds a
+            // plain number.
+            cell.DataType = valueType != CellValues.Date ? new EnumValue<CellValues>(valueType) : null;
             sheet.Save();
         }
 
