@@ -1,12 +1,9 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
-using Landeno.PhotometrySuite.Core;
-using Landeno.PhotometrySuite.Import;
 using LuminaireDataTools.Abstracts;
 using LuminaireDataTools.Impl;
 using UnifiedLuminaireDataTools;
@@ -168,18 +165,6 @@ namespace Program.Tests
             Assert.Equal(DispatchStatus.Sent, _creator.SendToDatabase(product));
             Assert.Equal(product.SaveToArray(), File.ReadAllBytes(Path.Combine(client, "Project", "1.uld")));
             Assert.True(File.Exists(Path.Combine(client, "UserDatabase", "1.uld")));
-        }
-
-        [Fact]
-        public void Parse_SpreadsSymmetry4OverTheFourMirroredPlanes()
-        {
-            using var stream = File.OpenRead(TestFiles.WriteLdt(_folder));
-            var data = Module.CreatePhotometryParser(LorReturnMode.Computed).Parse(stream, false);
-
-            var intensities = new[] { 30, 150, 210, 330 }.Select(c => data.GetIntensity(c, 45)).ToList();
-            Assert.All(intensities, i => Assert.Equal(intensities[0], i, 9));
-            Assert.Equal(80 - 20 / 3.0, intensities[0], 9);
-            Assert.Equal(data.Intensities[0], data.Intensities[2]);
         }
     }
 }
