@@ -12,33 +12,32 @@ namespace Landeno.PhotometrySuite.ChartsDataTable.Factory
             var sheetName = "Results";
             excelDoc.AddWorksheet(sheetName);
 
-            uint rowIndex = 2;
-            var isFirstRow = true;
+            uint columnIndex = 2;
+            var isFirstSeries = true;
             
-            foreach (var graphs in dataTableRaw)
+            foreach (var series in dataTableRaw)
             {
-                uint collumnIndex = 1;
-                // Arguments follow the callee's (column, row) order, so rowIndex picks the column.
+                uint rowIndex = 1;
                 // Each series fills one column from B, with its name in row 1. For example, series
                 // S with points p=1.5 and q=2 gives B1=S, A2=p, B2=1.5, A3=q, B3=2.
-                excelDoc.SetCellValue(sheetName, rowIndex, collumnIndex, graphs.Key);
-                collumnIndex++;
+                excelDoc.SetCellValue(sheetName, columnIndex, rowIndex, series.Key);
+                rowIndex++;
 
-                foreach (var point in graphs.Value)
+                foreach (var point in series.Value)
                 {
                     // Labels go down column A from the first series only. Later values line up by
                     // position, so every series needs the same points in the same order.
-                    if (isFirstRow)
+                    if (isFirstSeries)
                     {
-                        excelDoc.SetCellValue(sheetName, 1, collumnIndex, point.Key);
+                        excelDoc.SetCellValue(sheetName, 1, rowIndex, point.Key);
                     }
 
-                    excelDoc.SetCellValue(sheetName, rowIndex, collumnIndex, point.Value);
-                    collumnIndex++;
+                    excelDoc.SetCellValue(sheetName, columnIndex, rowIndex, point.Value);
+                    rowIndex++;
                 }
 
-                isFirstRow = false;
-                rowIndex++;
+                isFirstSeries = false;
+                columnIndex++;
             }
 
             return excelDoc.GetMemoryStream();

@@ -66,7 +66,6 @@ namespace Landeno.PhotometrySuite.ChartsDataTable.Factory.LandenoExcelComponent
         {
             _openXmlDocument.Close();
             _openXmlDocument.Dispose();
-            _memoryStream = new MemoryStream();
 
             // From here on the package edits the caller's stream in place.
             _memoryStream = memoryStream;
@@ -91,15 +90,15 @@ namespace Landeno.PhotometrySuite.ChartsDataTable.Factory.LandenoExcelComponent
         {
             var sheets = _openXmlDocument.WorkbookPart.Workbook.GetFirstChild<Sheets>();
 
-            var relationakeID = _openXmlDocument.WorkbookPart.AddNewPart<WorksheetPart>();
-            relationakeID.Worksheet = new Worksheet(new SheetData());
-            relationakeID.Worksheet.Save();
+            var worksheetPart = _openXmlDocument.WorkbookPart.AddNewPart<WorksheetPart>();
+            worksheetPart.Worksheet = new Worksheet(new SheetData());
+            worksheetPart.Worksheet.Save();
 
             // SheetId is the current sheet count plus one; with two sheets present the new one
             // gets 3. Names are not checked, and a lookup by name takes the first match.
             var sheet = new Sheet
             {
-                Id = _openXmlDocument.WorkbookPart.GetIdOfPart(relationakeID),
+                Id = _openXmlDocument.WorkbookPart.GetIdOfPart(worksheetPart),
                 SheetId = (uint)(_openXmlDocument.WorkbookPart.Workbook.Sheets.Count() + 1),
                 Name = name
             };
@@ -115,8 +114,8 @@ namespace Landeno.PhotometrySuite.ChartsDataTable.Factory.LandenoExcelComponent
             // position there, so the same text written twice reuses one entry. Each call scans the
             // table, so the cost grows with the number of distinct strings.
             if (IndexOfSharedString(value) == -1) AddSharedString(value);
-            var SharedStringValue = IndexOfSharedString(value).ToString();
-            SetCellValue(sheetName, columnIndex, rowIndex, CellValues.SharedString, SharedStringValue);
+            var sharedStringIndex = IndexOfSharedString(value).ToString();
+            SetCellValue(sheetName, columnIndex, rowIndex, CellValues.SharedString, sharedStringIndex);
         }
 
         public void SetCellValue(string sheetName, uint columnIndex, uint rowIndex, double value)
@@ -180,20 +179,20 @@ namespace Landeno.PhotometrySuite.ChartsDataTable.Factory.LandenoExcelComponent
         internal int IndexOfSharedString(string element)
         {
             var sharedStringTable = _openXmlDocument.WorkbookPart.SharedStringTablePart.SharedStringTable;
-            var flag = false;
+            var found = false;
             var i = 0;
             foreach (var item in sharedStringTable.Elements<SharedStringItem>())
             {
                 if (item.InnerText == element)
                 {
-                    flag = true;
+                    found = true;
                     break;
                 }
 
                 i++;
             }
 
-            if (!flag) return -1;
+            if (!found) return -1;
 
             return i;
         }
