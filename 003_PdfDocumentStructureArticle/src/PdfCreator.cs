@@ -23,7 +23,7 @@ namespace PdfDocument.StructureArticle
     public class PdfCreator
     {
         private readonly PdfDocument _pdfDocument;
-        private readonly global::PdfDocument.Model.PdfManufacturerInfo _pdfManufacturerInfo;
+        private readonly PdfManufacturerInfo _pdfManufacturerInfo;
         private readonly PictureRepository _pictureRepository;
         private readonly DBA _dba;
         private readonly ILogger _logger;
@@ -33,7 +33,7 @@ namespace PdfDocument.StructureArticle
         /// </summary>
         public string Font { get; set; }
 
-        public PdfCreator(DBA dba, global::PdfDocument.Model.PdfManufacturerInfo pdfManufacturerInfo, ILogger logger)
+        public PdfCreator(DBA dba, PdfManufacturerInfo pdfManufacturerInfo, ILogger logger)
         {
             _dba = dba;
             _pdfManufacturerInfo = pdfManufacturerInfo;
@@ -61,9 +61,9 @@ namespace PdfDocument.StructureArticle
             _pdfDocument.CreatePdfAndSaveToFile(pdfArticle, _pdfManufacturerInfo, pdfFilePath, font);
         }
 
-        internal global::PdfDocument.Model.PdfArticle CreatePdfArticle(Article article, int langId, bool showGroup1, bool showGroup2)
+        internal PdfArticle CreatePdfArticle(Article article, int langId, bool showGroup1, bool showGroup2)
         {
-            var pdfArticle = new global::PdfDocument.Model.PdfArticle();
+            var pdfArticle = new PdfArticle();
             // Fields are filled in order, so a failure stops all later ones; e.g. a missing GRP1
             // leaves Group2 and Equipment unset.
             try
@@ -192,32 +192,30 @@ namespace PdfDocument.StructureArticle
         private string GetFirstDataItemWithLeoSizeInMilliMeter(Article article)
         {
             // Meters to whole millimeters; Math.Round rounds halves to even, so 2.5 mm becomes 2.
-            var farbeLeoSize = article.GetFirstDataItemWithLeoDimensionsInMeter() * 1000;
+            var leoSizeInMillimeter = article.GetFirstDataItemWithLeoDimensionsInMeter() * 1000;
 
-            farbeLeoSize.X = Math.Round(farbeLeoSize.X);
-            farbeLeoSize.Y = Math.Round(farbeLeoSize.Y);
-            farbeLeoSize.Z = Math.Round(farbeLeoSize.Z);
+            leoSizeInMillimeter.X = Math.Round(leoSizeInMillimeter.X);
+            leoSizeInMillimeter.Y = Math.Round(leoSizeInMillimeter.Y);
+            leoSizeInMillimeter.Z = Math.Round(leoSizeInMillimeter.Z);
 
             // Any axis that rounds to 0 or below is shown as 1 mm, so no zero appears in the text.
-            if (farbeLeoSize.X <= 0)
+            if (leoSizeInMillimeter.X <= 0)
             {
-                farbeLeoSize.X = 1;
+                leoSizeInMillimeter.X = 1;
             }
 
-            if (farbeLeoSize.Y <= 0)
+            if (leoSizeInMillimeter.Y <= 0)
             {
-                farbeLeoSize.Y = 1;
+                leoSizeInMillimeter.Y = 1;
             }
 
-            if (farbeLeoSize.Z <= 0)
+            if (leoSizeInMillimeter.Z <= 0)
             {
-                farbeLeoSize.Z = 1;
+                leoSizeInMillimeter.Z = 1;
             }
 
             // Y comes first, then X, then Z; e.g. X 0.25, Y 0.5, Z 0.08 m give "500x250x80".
-            var leoSize = $"{farbeLeoSize.Y}x{farbeLeoSize.X}x{farbeLeoSize.Z}";
-
-            return leoSize;
+            return $"{leoSizeInMillimeter.Y}x{leoSizeInMillimeter.X}x{leoSizeInMillimeter.Z}";
         }
 
         private double GetNumericLumSearchInfo(int articleNodeId, string replicationId)
@@ -230,12 +228,12 @@ namespace PdfDocument.StructureArticle
                 var parameter = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
                 parameter.Add(new OleDatabaseCommandParameter("[ArticleNodeID:]", OleDbType.Integer, articleNodeId));
                 parameter.Add(new OleDatabaseCommandParameter("[AttributeID:]", OleDbType.Integer, attributeId));
-                var DT = _dba.ExecuteDBQuery(sqlCommandText, parameter, false);
-                if (DT.Rows.Count > 0)
+                var dataTable = _dba.ExecuteDBQuery(sqlCommandText, parameter, false);
+                if (dataTable.Rows.Count > 0)
                 {
                     // Only the first row is read; InvariantCulture keeps a stored text like "0.5"
                     // from depending on the machine's decimal separator.
-                    return Convert.ToDouble(DT.Rows[0][0], System.Globalization.CultureInfo.InvariantCulture);
+                    return Convert.ToDouble(dataTable.Rows[0][0], System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
             return 0;
@@ -246,20 +244,20 @@ namespace PdfDocument.StructureArticle
             var sqlCommandText = "SELECT AttributeID FROM LS_Attribute WHERE ReplicationID = [ReplicationID:]";
             var parameter = new OleDatabaseCommandParameterCollection<OleDatabaseCommandParameter>();
             parameter.Add(new OleDatabaseCommandParameter("[ReplicationID:]", OleDbType.VarChar, replicationId));
-            var DT = _dba.ExecuteDBQuery(sqlCommandText, parameter, false);
+            var dataTable = _dba.ExecuteDBQuery(sqlCommandText, parameter, false);
 
-            if (DT.Rows.Count > 0)
+            if (dataTable.Rows.Count > 0)
             {
                 // When several attributes share the replication id, the first row wins.
-                return Convert.ToInt32(DT.Rows[0][0]);
+                return Convert.ToInt32(dataTable.Rows[0][0]);
             }
 
             return 0;
         }
 
-        private List<global::PdfDocument.Model.PdfEquipment> GetEquipment(Article article, int langId)
+        private List<PdfEquipment> GetEquipment(Article article, int langId)
         {
-            var pdfEquipments = new List<global::PdfDocument.Model.PdfEquipment>();
+            var pdfEquipments = new List<PdfEquipment>();
             const int maxNumberOfEquipments = 10;
 
             var lampDatas = article.GetLampData();
@@ -276,7 +274,7 @@ namespace PdfDocument.StructureArticle
                 var lamp = lampData.Lamp;
                 var lampName = GetLdiName(() => lamp.GetName(langId), () => lamp.GetName(0));
 
-                var pdfEquipment = new global::PdfDocument.Model.PdfEquipment();
+                var pdfEquipment = new PdfEquipment();
 
                 var equipment = lampData.Equip;
                 // Shows the lamp count before the name, e.g. "2x " followed by the lamp name.
@@ -306,7 +304,7 @@ namespace PdfDocument.StructureArticle
             // With more than ten lamp data an empty eleventh entry follows the ten filled ones.
             if (lampCount > 10)
             {
-                pdfEquipments.Add(new global::PdfDocument.Model.PdfEquipment());
+                pdfEquipments.Add(new PdfEquipment());
             }
 
             return pdfEquipments;
@@ -411,7 +409,7 @@ namespace PdfDocument.StructureArticle
             foreach (var langDepInfo in langDepInfos)
             {
                 var langDepString = langDepInfo.GetContent(lcid);
-                if (langDepString != null && langDepString.Any(c => (int)c > 255))
+                if (langDepString != null && langDepString.Any(c => c > 255))
                 {
                     return true;
                 }
@@ -426,7 +424,7 @@ namespace PdfDocument.StructureArticle
                     continue;
                 }
 
-                if (langDepString.Any(c => (int)c > 255))
+                if (langDepString.Any(c => c > 255))
                 {
                     return true;
                 }
