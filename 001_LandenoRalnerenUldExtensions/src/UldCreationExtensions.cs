@@ -16,8 +16,7 @@ namespace Landeno.Ralneren.UldExtensions
         /// </summary>
         public static IProductDisp6 ReadUld(this FileInfo fileInfo)
         {
-            var resultProduct = (IProductDisp6)new ULDCreatorClass().CreateFromFile(fileInfo.FullName);
-            return resultProduct;
+            return (IProductDisp6)new ULDCreatorClass().CreateFromFile(fileInfo.FullName);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Landeno.Ralneren.UldExtensions.DataItem
             var model3DContent = dataItem.GetModel3DContent();
             var modelType = dataItem.GetParentProduct().HasModel3D() == 0 ? DataTypes.ModelType.M3D : DataTypes.ModelType.M4D;
 
-            var model = new Model3D
+            return new Model3D
             {
                 ModelSizeInBytes = model3DContent.Length,
                 ModelType = modelType,
@@ -32,7 +32,6 @@ namespace Landeno.Ralneren.UldExtensions.DataItem
                 Rotation3D = dataItem.RotationM3D.ToDoubleArray(),
                 Size3D = dataItem.Size.ToDoubleArray(),
             };
-            return model;
         }
 
         /// <summary>
@@ -45,8 +44,7 @@ namespace Landeno.Ralneren.UldExtensions.DataItem
             try
             {
                 dataItem.SaveModel3D(tmpFilePath);
-                var bytes = File.ReadAllBytes(tmpFilePath);
-                return bytes;
+                return File.ReadAllBytes(tmpFilePath);
             }
             finally
             {
@@ -66,9 +64,9 @@ namespace Landeno.Ralneren.UldExtensions.DataItem
         public static DataTypes.ModelFormat GetModelFileFormat(byte[] modelContent)
         {
             var text = Encoding.UTF8.GetString(modelContent);
-            var isSaT = text.Contains("RalneRen");
+            var isSat = text.Contains("RalneRen");
             var isACIS = text.Contains("ACIS");
-            if (isSaT && isACIS)
+            if (isSat && isACIS)
             {
                 return DataTypes.ModelFormat.SatVolume;
             }

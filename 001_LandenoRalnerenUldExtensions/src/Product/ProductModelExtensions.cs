@@ -26,9 +26,9 @@ namespace Landeno.Ralneren.UldExtensions.Product
         /// </summary>
         public static bool IsM3DProduct(this IProductDisp6 product)
         {
-            bool hasm4d = IsM4DProduct(product);
-            bool hasm3dDataItems = HasM3DDataItems(product);
-            return !hasm4d && hasm3dDataItems;
+            bool hasM4D = IsM4DProduct(product);
+            bool hasM3DDataItems = HasM3DDataItems(product);
+            return !hasM4D && hasM3DDataItems;
         }
 
         public static bool IsModel3DProduct(this IProductDisp6 product)
