@@ -145,7 +145,7 @@ namespace LuminaireDataTools.Impl
             // of failing.
             if (!_fileHelper.TryGetUrl(file, out var uri))
             {
-                if (_fileHelper.TryGetLocalPath(file, out var localUri))
+                if (_fileHelper.TryGetLocalPath(file, out _))
                 {
                     return CreateFromFile(file);
                 }
@@ -156,8 +156,7 @@ namespace LuminaireDataTools.Impl
             // The download goes through a temporary file so it can reuse the path-based creation.
             // The finally block deletes the file even when creation throws.
             var bytes = _downloader.Download(uri);
-            var filePath = default(string);
-            if (!_fileHelper.TryToSaveTemporary(bytes, out filePath))
+            if (!_fileHelper.TryToSaveTemporary(bytes, out var filePath))
             {
                 throw new UnableToCreateTempFileException("Unable to create temporaryfile at " + filePath);
             }
